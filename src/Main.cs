@@ -385,7 +385,7 @@ public class Main : MonoBehaviour {
 			
 		}	
 
-		// Side effect: shows this group's score, even when called from CheckFailSituation.
+		// Side effect: shows this group's score; CheckFailSituation puts back the score shown before.
 		var score = retVal.Count * (retVal.Count - 1);
 		currentScore.text = score.ToString();
 		return retVal;
@@ -406,6 +406,7 @@ public class Main : MonoBehaviour {
 		}
 		
 		var groupCount = 0;
+		var shownScore = currentScore.text;
 		for (int i = 0; i < WIDTH; i++) {
 			for (int j = 0; j < HEIGHT; j++) {
 				if(marked[i,j] == false && _blocks[i,j] != null){
@@ -417,6 +418,7 @@ public class Main : MonoBehaviour {
 				}
 			}
 		}
+		currentScore.text = shownScore;
 		
 		var blockCount = 0;
 		for (int i = 0; i < WIDTH; i++) {

@@ -104,6 +104,7 @@ public class GameTests {
 		var before = Player.Board();
 		TapTwice(0, 0);
 		Assert.Equal("132", Game().score.text);
+		Assert.Equal("0", Game().currentScore.text);
 		var drawn = Effects().Where(o => o.activeSelf).Select(o => o.transform.position.x + "," + o.transform.position.y);
 		var popped = new[] { before[1, 0], before[1, 1] }.Concat(Enumerable.Range(0, 10).Select(y => before[0, y]));
 		Assert.Equal(popped.Select(b => b.transform.position.x + 32 + "," + (b.transform.position.y + 32)).OrderBy(p => p), drawn.OrderBy(p => p));
