@@ -104,16 +104,15 @@ namespace UnityEngine {
 	}
 
 	/// <summary>
-	/// Plays for duration seconds of game time each time it is played or its object is activated.
+	/// Plays for one second of game time each time it is played or its object is activated.
 	/// </summary>
 	public class ParticleSystem : Component {
-		public float duration = 1;
 		private float left;
 
 		public bool isPlaying { get { return left > 0; } }
 
 		public void Play() {
-			left = duration;
+			left = 1;
 		}
 
 		void OnEnable() {
@@ -230,7 +229,7 @@ namespace UnityEngine {
 
 	public enum KeyCode { None, Escape }
 
-	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+	public enum TouchPhase { Began, Moved, Ended, Canceled }
 
 	public struct Touch {
 		public Vector2 position;
