@@ -1,14 +1,11 @@
 using System;
 
-/// <summary>
-/// In Main, row is the first grid index (x) and col the second (y).
-/// </summary>
 public struct Index {
-public int row;
-public int col;
+public int x;
+public int y;
  
-public Index(int row, int col) {
-		this.row = row;
-		this.col = col;
+public Index(int x, int y) {
+		this.x = x;
+		this.y = y;
 	}
 }

@@ -228,7 +228,7 @@ public class Main : MonoBehaviour {
 		var groupIndexList = GetAdjacentBlocks(x,y);
 
 		foreach (var i in groupIndexList) {
-			_blocks[i.row, i.col].state = Block.StateType.STATE_SELECTED;			
+			_blocks[i.x, i.y].state = Block.StateType.STATE_SELECTED;			
 		}
 	}
 	
@@ -247,16 +247,16 @@ public class Main : MonoBehaviour {
 
 		foreach(var i in groupIndexList){
 
-			Vector3 converts = _blocks[i.row,i.col].gameObject.renderer.bounds.size;
+			Vector3 converts = _blocks[i.x,i.y].gameObject.renderer.bounds.size;
 
-			float posX = _blocks[i.row,i.col].gameObject.transform.position.x + converts.x/2;
-			float posY = _blocks[i.row,i.col].gameObject.transform.position.y + converts.y/2;
-			float posZ = _blocks[i.row,i.col].gameObject.transform.position.z ;
+			float posX = _blocks[i.x,i.y].gameObject.transform.position.x + converts.x/2;
+			float posY = _blocks[i.x,i.y].gameObject.transform.position.y + converts.y/2;
+			float posZ = _blocks[i.x,i.y].gameObject.transform.position.z ;
 			
 			DrawCandyFX(new Vector3(posX,posY,posZ));
 
-			Destroy(_blocks[i.row,i.col].gameObject);
-			_blocks[i.row,i.col] = null;				
+			Destroy(_blocks[i.x,i.y].gameObject);
+			_blocks[i.x,i.y] = null;				
 		}
 
 		
@@ -319,10 +319,10 @@ public class Main : MonoBehaviour {
 	/// </summary>
 	private Index[] GetNeighbours(Index current) {
 		var retVal = new[] {
-			new Index(current.row - 1, current.col ),
-			new Index(current.row, current.col +1 ),
-			new Index(current.row + 1, current.col ),
-			new Index(current.row, current.col -1 ),
+			new Index(current.x - 1, current.y ),
+			new Index(current.x, current.y +1 ),
+			new Index(current.x + 1, current.y ),
+			new Index(current.x, current.y -1 ),
 		};
 				
 		return retVal;
@@ -362,7 +362,7 @@ public class Main : MonoBehaviour {
 		var initialIndex = new Index(x, y);
 		toVisitIndex.Add(initialIndex);		
 		// Cells are marked when queued, so each cell is visited once.
-		marked [initialIndex.row, initialIndex.col] = true;
+		marked [initialIndex.x, initialIndex.y] = true;
 		
 		while (toVisitIndex.Count != 0){
 			Index current = toVisitIndex[0];
@@ -372,13 +372,13 @@ public class Main : MonoBehaviour {
 			var adjacentBlocksIndex = this.GetNeighbours(current);
 			
 			foreach(var adjIndex in adjacentBlocksIndex){
-				if(adjIndex.row >= 0 && adjIndex.row < WIDTH && adjIndex.col >= 0 && adjIndex.col < HEIGHT && 
-					marked[adjIndex.row,adjIndex.col] == false && 
-					_blocks[adjIndex.row,adjIndex.col] != null && 
-					_blocks[adjIndex.row,adjIndex.col].colorType == currentColorBlock.colorType){
+				if(adjIndex.x >= 0 && adjIndex.x < WIDTH && adjIndex.y >= 0 && adjIndex.y < HEIGHT && 
+					marked[adjIndex.x,adjIndex.y] == false && 
+					_blocks[adjIndex.x,adjIndex.y] != null && 
+					_blocks[adjIndex.x,adjIndex.y].colorType == currentColorBlock.colorType){
 					
 					toVisitIndex.Add(adjIndex);
-					marked[adjIndex.row,adjIndex.col] = true;
+					marked[adjIndex.x,adjIndex.y] = true;
 				}
 			}
 			
@@ -413,7 +413,7 @@ public class Main : MonoBehaviour {
 					groupCount++;
 					var retVal = GetAdjacentBlocks(i,j);
 					foreach(var index in retVal){
-						marked[index.row,index.col] = true;
+						marked[index.x,index.y] = true;
 					}
 				}
 			}
