@@ -197,9 +197,7 @@ public class Main : MonoBehaviour {
 					for (int y = 0; y < height; y++) {
 						float xV = BLOCK_SIZE * x - WIDTH/2*BLOCK_SIZE;
 						float yV = BLOCK_SIZE * y - HEIGHT/2*BLOCK_SIZE;
-						var ne = Instantiate(GetRandomBlock(),new Vector3(xV,yV+1000f,y),Quaternion.identity) as Block;
-
-						_blocks[x,y] = ne;
+						_blocks[x,y] = Instantiate(GetRandomBlock(),new Vector3(xV,yV+1000f,y),Quaternion.identity) as Block;
 						Hashtable props = new Hashtable();
 						props.Add("y", yV);
 						props.Add("time", 1);
@@ -318,14 +316,12 @@ public class Main : MonoBehaviour {
 	/// These may lie outside the grid, so callers check bounds.
 	/// </summary>
 	private Index[] GetNeighbours(Index current) {
-		var retVal = new[] {
+		return new[] {
 			new Index(current.x - 1, current.y ),
 			new Index(current.x, current.y +1 ),
 			new Index(current.x + 1, current.y ),
 			new Index(current.x, current.y -1 ),
 		};
-				
-		return retVal;
 	}
 	
 	private Block GetRandomBlock() {
@@ -369,9 +365,8 @@ public class Main : MonoBehaviour {
 			toVisitIndex.RemoveAt(0);
 			
 			retVal.Add (current);						
-			var adjacentBlocksIndex = this.GetNeighbours(current);
 			
-			foreach(var adjIndex in adjacentBlocksIndex){
+			foreach(var adjIndex in this.GetNeighbours(current)){
 				if(adjIndex.x >= 0 && adjIndex.x < WIDTH && adjIndex.y >= 0 && adjIndex.y < HEIGHT && 
 					marked[adjIndex.x,adjIndex.y] == false && 
 					_blocks[adjIndex.x,adjIndex.y] != null && 
@@ -386,8 +381,7 @@ public class Main : MonoBehaviour {
 		}	
 
 		// Side effect: shows this group's score; CheckFailSituation puts back the score shown before.
-		var score = retVal.Count * (retVal.Count - 1);
-		currentScore.text = score.ToString();
+		currentScore.text = (retVal.Count * (retVal.Count - 1)).ToString();
 		return retVal;
 	}
 	
@@ -457,8 +451,7 @@ public class Main : MonoBehaviour {
 			for (int y = 0; y < HEIGHT; y++) {
 				float xV = BLOCK_SIZE * x - WIDTH/2*BLOCK_SIZE;
 				float yV = BLOCK_SIZE * y - HEIGHT/2*BLOCK_SIZE;
-				var ne = Instantiate(GetRandomBlock(),new Vector3(xV,yV,0f),Quaternion.identity) as Block;
-				_blocks[x,y] = ne;
+				_blocks[x,y] = Instantiate(GetRandomBlock(),new Vector3(xV,yV,0f),Quaternion.identity) as Block;
 			}
 		}
 		_score = 0;
