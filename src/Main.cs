@@ -245,10 +245,10 @@ public class Main : MonoBehaviour {
 
 		foreach(var i in groupIndexList){
 
-			Vector3 converts = _blocks[i.x,i.y].gameObject.renderer.bounds.size;
+			Vector3 size = _blocks[i.x,i.y].gameObject.renderer.bounds.size;
 
-			float posX = _blocks[i.x,i.y].gameObject.transform.position.x + converts.x/2;
-			float posY = _blocks[i.x,i.y].gameObject.transform.position.y + converts.y/2;
+			float posX = _blocks[i.x,i.y].gameObject.transform.position.x + size.x/2;
+			float posY = _blocks[i.x,i.y].gameObject.transform.position.y + size.y/2;
 			float posZ = _blocks[i.x,i.y].gameObject.transform.position.z ;
 			
 			DrawCandyFX(new Vector3(posX,posY,posZ));
@@ -258,9 +258,8 @@ public class Main : MonoBehaviour {
 		}
 
 		
-		// Vertical collapse: each empty cell takes the nearest block above it. flag records
-		// whether anything fell.
-		bool flag = false;
+		// Vertical collapse: each empty cell takes the nearest block above it.
+		bool blocksFell = false;
 		for (int col = 0; col < WIDTH; col++) {
 			for (int row = 0; row < HEIGHT; row++) {
 				if(_blocks[col,row] == null){
@@ -278,7 +277,7 @@ public class Main : MonoBehaviour {
 					_blocks[col,row] = _blocks[col,j];
 					_blocks[col,j] = null;								
 					iTween.MoveTo(_blocks[col,row].gameObject, new Vector3(newX, newY, 0),1);
-					flag = true;					
+					blocksFell = true;					
 				}
 			}
 		}
@@ -302,7 +301,7 @@ public class Main : MonoBehaviour {
 						props.Add("x", newX);
 						props.Add("time", 1);	
 						// Sliding waits for the falls to finish.
-						if(flag)
+						if(blocksFell)
 							props.Add("delay", 1);	
 						
 						iTween.MoveTo(_blocks[col,row].gameObject, props);
