@@ -224,6 +224,7 @@ public class Main : MonoBehaviour {
 	
 	private void SelectThisBlock (int x, int y) {
 		var groupIndexList = GetAdjacentBlocks(x,y);
+		currentScore.text = (groupIndexList.Count * (groupIndexList.Count - 1)).ToString();
 
 		foreach (var i in groupIndexList) {
 			_blocks[i.x, i.y].state = Block.StateType.STATE_SELECTED;			
@@ -379,8 +380,6 @@ public class Main : MonoBehaviour {
 			
 		}	
 
-		// Side effect: shows this group's score; CheckFailSituation puts back the score shown before.
-		currentScore.text = (retVal.Count * (retVal.Count - 1)).ToString();
 		return retVal;
 	}
 	
@@ -399,7 +398,6 @@ public class Main : MonoBehaviour {
 		}
 		
 		var groupCount = 0;
-		var shownScore = currentScore.text;
 		for (int i = 0; i < WIDTH; i++) {
 			for (int j = 0; j < HEIGHT; j++) {
 				if(marked[i,j] == false && _blocks[i,j] != null){
@@ -411,7 +409,6 @@ public class Main : MonoBehaviour {
 				}
 			}
 		}
-		currentScore.text = shownScore;
 		
 		var blockCount = 0;
 		for (int i = 0; i < WIDTH; i++) {
